@@ -17,7 +17,7 @@ if [ "$(uname -m)" = x86_64 ]; then
 else
     R=$PWD/.mono-x64
     if [ ! -x "$R/usr/bin/mono-sgen" ]; then
-        dpkg --print-foreign-architectures | grep -qx amd64 || { dpkg --add-architecture amd64; updated=; }
+        dpkg --add-architecture amd64 && apt-get update -q && updated=1
         command -v qemu-x86_64-static >/dev/null || install qemu-user-static
         rm -rf "$R.debs" && mkdir -p "$R.debs"
         (cd "$R.debs" && apt-get download mono-runtime-sgen:amd64 mono-runtime-common:amd64 libc6:amd64 \
@@ -26,8 +26,9 @@ else
         for deb in "$R.debs"/*.deb; do dpkg -x "$deb" "$R"; done
         rm -rf "$R.debs"
     fi
-    # -L with -B keeps the emulated JIT's code chunks within a 32-bit call of each other.
-    mono=(setarch -L qemu-x86_64-static -B 0x3FC000000000 -L "$R" "$R/lib/x86_64-linux-gnu/ld-linux-x86-64.so.2"
+    # -L with -B keeps the emulated JIT's code chunks within a 32-bit call of each other; -R keeps
+    # that layout the same from run to run.
+    mono=(setarch -L -R qemu-x86_64-static -B 0x3FC000000000 -L "$R" "$R/lib/x86_64-linux-gnu/ld-linux-x86-64.so.2"
         --library-path "$R/lib/x86_64-linux-gnu:$R/usr/lib/x86_64-linux-gnu" "$R/usr/bin/mono-sgen")
 fi
 
