@@ -20,9 +20,9 @@ namespace MyLostHead
         {
             // The renderer's private fields are read through reflection. A renamed field makes
             // GetField return null, which fails here.
-            Pawn pawn = (Pawn)field1.GetValue(This);
-            PawnWoundDrawer pawnWoundDrawer = (PawnWoundDrawer)field2.GetValue(This);
-            PawnHeadOverlays pawnHeadOverlays = (PawnHeadOverlays)field3.GetValue(This);
+            Pawn pawn = (Pawn)pawnField.GetValue(This);
+            PawnWoundDrawer pawnWoundDrawer = (PawnWoundDrawer)woundOverlaysField.GetValue(This);
+            PawnHeadOverlays pawnHeadOverlays = (PawnHeadOverlays)statusOverlaysField.GetValue(This);
             // This is the actual tweak. Forcing headStump to false draws the full head material,
             // and it also lets hair draw below.
             if (doTweak)
@@ -148,7 +148,7 @@ namespace MyLostHead
             {
                 // Calls the private DrawEquipment method through reflection with rootLoc as its
                 // only argument.
-                method.Invoke(This, new object[] { rootLoc } );
+                drawEquipmentMethod.Invoke(This, new object[] { rootLoc } );
 
                 if (pawn.apparel != null)
                 {
@@ -170,9 +170,9 @@ namespace MyLostHead
         /// cached.
         /// </summary>
         static BindingFlags bflag = BindingFlags.NonPublic | BindingFlags.Instance;
-        static FieldInfo field1 = typeof(PawnRenderer).GetField("pawn", bflag);
-        static FieldInfo field2 = typeof(PawnRenderer).GetField("woundOverlays", bflag);
-        static FieldInfo field3 = typeof(PawnRenderer).GetField("statusOverlays", bflag);
-        static MethodInfo method = typeof(PawnRenderer).GetMethod("DrawEquipment", bflag);
+        static FieldInfo pawnField = typeof(PawnRenderer).GetField("pawn", bflag);
+        static FieldInfo woundOverlaysField = typeof(PawnRenderer).GetField("woundOverlays", bflag);
+        static FieldInfo statusOverlaysField = typeof(PawnRenderer).GetField("statusOverlays", bflag);
+        static MethodInfo drawEquipmentMethod = typeof(PawnRenderer).GetMethod("DrawEquipment", bflag);
     }
 }
