@@ -70,19 +70,19 @@ namespace MyLostHead
                     }
                 }
             }
-            Vector3 blushLoc = rootLoc;
-            Vector3 vector2 = rootLoc;
+            Vector3 shellLoc = rootLoc;
+            Vector3 headLoc = rootLoc;
             // Facing north swaps the head and shell heights, so the shell draws over the head as
             // seen from behind. Otherwise the head is at 0.028125 and the shell at 0.0234375.
             if (bodyFacing != Rot4.North)
             {
-                vector2.y += 0.028125f;
-                blushLoc.y += 0.0234375f;
+                headLoc.y += 0.028125f;
+                shellLoc.y += 0.0234375f;
             }
             else
             {
-                vector2.y += 0.0234375f;
-                blushLoc.y += 0.028125f;
+                headLoc.y += 0.0234375f;
+                shellLoc.y += 0.028125f;
             }
             if (This.graphics.headGraphic != null)
             {
@@ -90,13 +90,13 @@ namespace MyLostHead
                 Material material = This.graphics.HeadMatAt(headFacing, bodyDrawType, headStump);
                 if (material != null)
                 {
-                    GenDraw.DrawMeshNowOrLater(MeshPool.humanlikeHeadSet.MeshAt(headFacing), vector2 + v, quat, material, portrait);
+                    GenDraw.DrawMeshNowOrLater(MeshPool.humanlikeHeadSet.MeshAt(headFacing), headLoc + v, quat, material, portrait);
                 }
                 Vector3 loc2 = rootLoc + v;
                 // Hats and hair go at 0.0328125 above the root, which is 0.00546875 × 6, and that
                 // is above the head.
                 loc2.y += 0.00546875f * 6f;
-                bool flag = false;
+                bool overheadDrawn = false;
                 // In a portrait with HatsOnlyOnMap set, overhead apparel is skipped, so the hair
                 // below shows instead.
                 if (!portrait || !Prefs.HatsOnlyOnMap)
@@ -107,7 +107,7 @@ namespace MyLostHead
                     {
                         if (apparelGraphics[j].sourceApparel.def.apparel.LastLayer == ApparelLayer.Overhead)
                         {
-                            flag = true;
+                            overheadDrawn = true;
                             Material material2 = apparelGraphics[j].graphic.MatAt(bodyFacing, null);
                             material2 = This.graphics.flasher.GetDamagedMat(material2);
                             GenDraw.DrawMeshNowOrLater(mesh2, loc2, quat, material2, portrait);
@@ -116,7 +116,7 @@ namespace MyLostHead
                 }
                 // Hair is drawn only when no overhead apparel was drawn and the body is not
                 // dessicated.
-                if (!flag && bodyDrawType != RotDrawMode.Dessicated && !headStump)
+                if (!overheadDrawn && bodyDrawType != RotDrawMode.Dessicated && !headStump)
                 {
                     Mesh mesh3 = This.graphics.HairMeshSet.MeshAt(headFacing);
                     Material mat = This.graphics.HairMatAt(headFacing);
@@ -127,12 +127,12 @@ namespace MyLostHead
             {
                 for (int k = 0; k < This.graphics.apparelGraphics.Count; k++)
                 {
-                    ApparelGraphicRecord graphics = This.graphics.apparelGraphics[k];
-                    if (graphics.sourceApparel.def.apparel.LastLayer == ApparelLayer.Shell)
+                    ApparelGraphicRecord apparelGraphic = This.graphics.apparelGraphics[k];
+                    if (apparelGraphic.sourceApparel.def.apparel.LastLayer == ApparelLayer.Shell)
                     {
-                        Material material3 = graphics.graphic.MatAt(bodyFacing, null);
+                        Material material3 = apparelGraphic.graphic.MatAt(bodyFacing, null);
                         material3 = This.graphics.flasher.GetDamagedMat(material3);
-                        GenDraw.DrawMeshNowOrLater(mesh, blushLoc, quat, material3, portrait);
+                        GenDraw.DrawMeshNowOrLater(mesh, shellLoc, quat, material3, portrait);
                     }
                 }
             }
@@ -141,7 +141,7 @@ namespace MyLostHead
             // with a mesh.
             if (!portrait && pawn.RaceProps.Animal && pawn.inventory != null && pawn.inventory.innerContainer.Count > 0)
             {
-                UnityEngine.Graphics.DrawMesh(mesh, blushLoc, quat, This.graphics.packGraphic.MatAt(pawn.Rotation, null), 0);
+                UnityEngine.Graphics.DrawMesh(mesh, shellLoc, quat, This.graphics.packGraphic.MatAt(pawn.Rotation, null), 0);
             }
 
             if (!portrait)
