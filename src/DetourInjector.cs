@@ -94,8 +94,7 @@ namespace MyLostHead
                 var sourceBase = (byte*)source.MethodHandle.GetFunctionPointer().ToInt64();
 
                 var destinationPointer = destination.MethodHandle.GetFunctionPointer().ToInt64();
-                var pointerAddress = sourceBase + 2;
-                *((long*)pointerAddress) = destinationPointer;
+                *(long*)(sourceBase + 2) = destinationPointer;
 
                 *sourceBase = 0x48;  // mov rax, {destinationPointer}
                 *(sourceBase + 1) = 0xB8;
@@ -112,8 +111,7 @@ namespace MyLostHead
                 var jump = destinationPointer - (int)sourceBase - 5; // 5 is length of the instruction
 
                 *sourceBase = 0xE9; // jmp 
-                var pointerAddress = sourceBase + 1;
-                *((int*)pointerAddress) = jump;
+                *(int*)(sourceBase + 1) = jump;
             }
         }
     }
